@@ -1,4 +1,3 @@
-using DevComponents.Editors;
 using Evrirel;
 using System;
 using System.Data;

@@ -2,14 +2,6 @@ namespace SynoTia
 {
     partial class FormSellFacture
     {
-        private SynoTia.NorvivexCoDataSetTableAdapters.tblSTORE_DynamicNameLogoDetailsTableAdapter tblSTORE_DynamicNameLogoDetailsTableAdapter;
-        private SynoTia.NorvivexCoDataSetTableAdapters.tblSTORE_DynamicCommentsTableAdapter tblSTORE_DynamicCommentsTableAdapter;
-        private System.Windows.Forms.BindingSource tblSTOREDynamicNameLogoBindingSource;
-        private NorvivexCoDataSet NorvivexCoDataSet;
-        
-        private System.Windows.Forms.BindingSource fKtblSTOREDynamicNameLogoDetailstblSTOREDynamicNameLogoBindingSource;
-        private System.Windows.Forms.BindingSource tblSTOREDynamicCommentsBindingSource;
-        private SynoTia.NorvivexCoDataSetTableAdapters.tblSTORE_DynamicNameLogoTableAdapter tblSTORE_DynamicNameLogoTableAdapter;
         private void InitializeComponent()
         {
             this.components=new System.ComponentModel.Container();
