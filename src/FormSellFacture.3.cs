@@ -590,10 +590,10 @@ namespace SynoTia
 
 
                     editedRow.IsPre = false;
-                    // For a buy update, the requester is taken by the SellerName combo's index
-                    // into Quarantine.
-                    editedRow.RequesterID = (int)myForeignDataset.Tables["Quarantine"].Rows[comboBoxExSellerName.SelectedIndex]["iId"];
-                    editedRow.RequesterName = comboBoxExRequester.Text;
+                    // For a buy update, the requester is taken by the purchase requester combo's
+                    // index into Quarantine.
+                    editedRow.RequesterID = (int)myForeignDataset.Tables["Quarantine"].Rows[comboBoxExRequesterBuy.SelectedIndex]["iId"];
+                    editedRow.RequesterName = comboBoxExRequesterBuy.Text;
                     editedRow.DynamicCommentIDs = "";
                     editedRow.Title = "فاکتور خرید";
 
