@@ -259,8 +259,13 @@ static class SqlText
     // IDENT_CURRENT('t') -> the table's next AUTO_INCREMENT value minus one, as DECIMAL(38,0) like SQL Server's numeric.
     static readonly Regex IdentCurrent = new(@"\bIDENT_CURRENT\s*\(\s*N?'([^']*)'\s*\)", Options);
 
+    // SET FMTONLY / NO_BROWSETABLE ON|OFF, which SqlClient puts around schema-only and key-info reads -> dropped
+    // (the rows then come too, and no key-column information is given).
+    static readonly Regex ClientOptions = new(@"\bSET\s+(?:FMTONLY|NO_BROWSETABLE)\s+(?:ON|OFF)\b", Options);
+
     public static string Rewrite(string sql)
     {
+        sql = ClientOptions.Replace(sql, "");
         sql = Dbo.Replace(sql, "");
         sql = Constraint.Replace(sql, m => $"SET foreign_key_checks={(m.Groups[1].Success ? 0 : 1)}");
         return IdentCurrent.Replace(sql, m =>
