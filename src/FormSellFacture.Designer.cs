@@ -156,8 +156,8 @@ namespace SynoTia
             // 
             // tblSTOREDynamicNameLogoBindingSource
             // 
-            this.tblSTOREDynamicNameLogoBindingSource.DataMember="tblSTORE_DynamicNameLogo";
             this.tblSTOREDynamicNameLogoBindingSource.DataSource=this.NorvivexCoDataSet;
+            this.tblSTOREDynamicNameLogoBindingSource.DataMember="tblSTORE_DynamicNameLogo";
             // 
             // NorvivexCoDataSet
             // 
@@ -166,8 +166,8 @@ namespace SynoTia
             // 
             // fKtblSTOREDynamicNameLogoDetailstblSTOREDynamicNameLogoBindingSource
             // 
-            this.fKtblSTOREDynamicNameLogoDetailstblSTOREDynamicNameLogoBindingSource.DataMember="FK_tblSTORE_DynamicNameLogoDetails_tblSTORE_DynamicNameLogo";
             this.fKtblSTOREDynamicNameLogoDetailstblSTOREDynamicNameLogoBindingSource.DataSource=this.tblSTOREDynamicNameLogoBindingSource;
+            this.fKtblSTOREDynamicNameLogoDetailstblSTOREDynamicNameLogoBindingSource.DataMember="FK_tblSTORE_DynamicNameLogoDetails_tblSTORE_DynamicNameLogo";
             // 
             // tblSTOREDynamicCommentsBindingSource
             // 
