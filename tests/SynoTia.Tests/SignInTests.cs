@@ -28,5 +28,15 @@ namespace SynoTia.Tests
             Assert.Equal(new[] { "UserName or Password Is Incorrect" }, messages);
             Assert.True(form.IsDisposed);
         }
+
+        [Fact]
+        public void ExitClosesTheForm()
+        {
+            using (FormDriver d = new FormDriver())
+            {
+                d.Click("buttonXExit_Click");
+                Assert.True(d.Form.IsDisposed);
+            }
+        }
     }
 }
