@@ -243,7 +243,6 @@ namespace SynoTia
                             {
                                 // علامتگذاری کالای برگشتی بودن ضروری است
                                 Object[] selectedRow = new Object[] { dataRow[5].ToString(), dataRow[4].ToString(), dataRow[10].ToString(), dataRow[9].ToString(), dataRow[11].ToString(), dataRow[14].ToString(), dataRow[16].ToString(), dataRow[8].ToString(), dataRow[12].ToString(), dataRow[7].ToString(), dataRow[3].ToString(), dataRow[2].ToString(), dataRow[13].ToString(), dataRow[15].ToString() };
-                                dataGridViewXReturn.Rows.Add(selectedRow as object[]);
                                 RetRows.Add(selectedRow);
 
                                 // The grid is refreshed after each added row.
@@ -252,7 +251,6 @@ namespace SynoTia
                             else
                             {
                                 Object[] selectedRow = new Object[] { dataRow[5].ToString(), dataRow[4].ToString(), dataRow[6].ToString(), dataRow[9].ToString(), dataRow[11].ToString(), dataRow[14].ToString(), dataRow[16].ToString(), dataRow[8].ToString(), dataRow[12].ToString(), dataRow[7].ToString(), dataRow[3].ToString(), dataRow[2].ToString(), dataRow[13].ToString(), dataRow[15].ToString() };
-                                dataGridViewXSell.Rows.Add(selectedRow as object[]);
                                 SellRows.Add(selectedRow as object[]);
 
                                 RefreshSellGrid();
