@@ -29,7 +29,7 @@ mariadb -e "CREATE USER IF NOT EXISTS 'synotia'@'localhost' IDENTIFIED BY 'synot
 mariadb $DB < db/schema.sql
 mariadb $DB < stubs/SqlServer/seed.sql
 
-# The printer's stand-in: CUPS with Debian's PDF printer (pages go to /var/spool/cups-pdf/)
+# The printer's stand-in: CUPS with Debian's PDF printer (pages go to ~/PDF/)
 if ! lpstat -r >/dev/null 2>&1; then
     (cupsd >/dev/null 2>&1 || true)
     for i in $(seq 20); do lpstat -r >/dev/null 2>&1 && break; sleep 1; done
