@@ -129,7 +129,7 @@ namespace SynoTia
             // purchaser are returned.
             SqlDataAdapterPurchaserRequester.SelectCommand.Parameters.AddWithValue("@iCPId", drPurchaser["iId"]);
             SqlDataAdapterPurchaserRequester.Fill(purchaserRequester);
-            if (purchaserRequester.Rows.Count > 0)
+            if (purchaserRequester.Rows.Count > 0 && !FillingForm)
                 for (int counter = 0; counter < myForeignDataset.Tables["Quarantine"].Rows.Count; counter++)
                     if ((int)myForeignDataset.Tables["Quarantine"].Rows[counter]["iId"] == (int)purchaserRequester.Rows[0]["iId"])
                         comboBoxExRequester.SelectedIndex = counter;

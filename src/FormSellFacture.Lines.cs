@@ -38,7 +38,9 @@ namespace SynoTia
                 lines.Add(line);
             }
             myFormInput.Lines = lines;
-            if (myFormInput.ShowDialog(this) == DialogResult.OK)
+            // Shown without an owner: under Mono an owned form that outlives this one breaks when
+            // it is finalized.
+            if (myFormInput.ShowDialog() == DialogResult.OK)
             {
                 grid.Rows.Clear();
                 foreach (object[] line in myFormInput.Lines)

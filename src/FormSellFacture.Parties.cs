@@ -143,10 +143,11 @@ namespace SynoTia
             @"SELECT * FROM [tblIMS_CompanyPerson] 
             WHERE [iId] IN (
                 SELECT DISTINCT [iPId] FROM [tblIMS_Quarantine] WHERE [iCPId] = @iCPId);", con);
-            // As on the sale side: the requester linked to the chosen seller is selected.
+            // As on the sale side: the requester linked to the chosen seller is selected, but not
+            // over the stored one while an invoice is being loaded.
             SqlDataAdapterSellerRequester.SelectCommand.Parameters.AddWithValue("@iCPId", drSeller["iId"]);
             SqlDataAdapterSellerRequester.Fill(sellerRequester);
-            if (sellerRequester.Rows.Count > 0)
+            if (sellerRequester.Rows.Count > 0 && !FillingForm)
                 for (int counter = 0; counter < myForeignDataset.Tables["Quarantine"].Rows.Count; counter++)
                     if ((int)myForeignDataset.Tables["Quarantine"].Rows[counter]["iId"] == (int)sellerRequester.Rows[0]["iId"])
                         comboBoxExRequesterBuy.SelectedIndex = counter;

@@ -161,6 +161,7 @@ namespace SynoTia.Tests
                 Assert.Equal("مشتری قدیمی", d.Get<TextBox>("textBoxXDiscountComment").Text);
                 Assert.Equal("تحویل فوری", d.Get<TextBox>("textBoxXComments").Text);
                 Assert.Equal(2, d.Get<CheckedListBox>("checkedListBoxDynamicComments").CheckedItems.Count);
+                Assert.Equal("900", d.Get<TextBox>("textBoxXAmount").Text);
                 Assert.Equal(Convert.ToDecimal(Db("SELECT [TotalPrice] FROM [tblSTORE_SellFacture] WHERE [FactureNO] = 4030")).ToString(), d.Get<TextBox>("textBoxXTotal").Text);
                 Assert.True(d.Get<Button>("buttonXDelete").Enabled);
             }
@@ -171,7 +172,9 @@ namespace SynoTia.Tests
         {
             using (FormDriver d = new FormDriver())
             {
+                // شرکت نوین صنعت is allowed for both requesters; the second one is kept.
                 FillSale(d, "4040");
+                d.Get<ComboBox>("comboBoxExRequester").SelectedIndex = 1;
                 d.Click("buttonXSave_Click");
             }
             using (FormDriver d = new FormDriver())
@@ -188,6 +191,7 @@ namespace SynoTia.Tests
             }
             Assert.Equal(1, Convert.ToInt32(Db("SELECT COUNT(*) FROM [tblSTORE_SellFacture] WHERE [FactureNO] = 4040")));
             Assert.Equal("اصلاح شده", Db("SELECT [DiscountComment] FROM [tblSTORE_SellFacture] WHERE [FactureNO] = 4040"));
+            Assert.Equal(2, Convert.ToInt32(Db("SELECT [RequesterID] FROM [tblSTORE_SellFacture] WHERE [FactureNO] = 4040")));
             Assert.Equal(2, Convert.ToInt32(Db("SELECT COUNT(*) FROM [tblSTORE_SellFacturesDetails] d JOIN [tblSTORE_SellFacture] f ON d.[ParentFactureID] = f.[FormID] WHERE f.[FactureNO] = 4040")));
         }
 

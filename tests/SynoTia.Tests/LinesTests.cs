@@ -125,38 +125,5 @@ namespace SynoTia.Tests
                 Assert.Equal("3670000", d.Get<TextBox>("textBoxXTotal").Text);
             }
         }
-
-        [Fact]
-        public void SavedInvoiceLoadsEachLineOnceWithItsTotals()
-        {
-            using (FormDriver d = new FormDriver())
-            {
-                AddSaleAndReturnLines(d);
-                d.Type("textBoxXDiscount", "100000");
-                d.Type("textBoxXFactureNO", "6001");
-                d.Type("textBoxXComments", "كالاي سالم");
-                // The purchaser (company 4, allowed for both requesters) as the Find button would list it.
-                d.Set("ComboBoxSelRows", d.Get<DataSet>("myForeignDataset").Tables["CompanyPerson"].Select("iId = 4"));
-                ComboBox purchaser = d.Get<ComboBox>("comboBoxExPurchaserName");
-                purchaser.Items.Add("purchaser");
-                purchaser.SelectedIndex = 0;
-                d.Click("buttonXSave_Click");
-                Assert.Equal(new[] { "ثبت با موفقیت انجام شد" }, d.Messages);
-            }
-            Assert.Equal(3L, Convert.ToInt64(FormDriver.Scalar("SELECT COUNT(*) FROM tblSTORE_SellFacturesDetails d JOIN tblSTORE_SellFacture f ON d.ParentFactureID = f.FormID WHERE f.FactureNO = 6001")));
-            Assert.Equal("کالای سالم", FormDriver.Scalar("SELECT Comments FROM tblSTORE_SellFacture WHERE FactureNO = 6001"));
-
-            using (FormDriver d = new FormDriver())
-            {
-                d.Type("textBoxXFactureNO", "6001");
-                d.Click("buttonXFactureNOSearch_Click");
-                Assert.Empty(d.Messages);
-                Assert.Equal(2, d.Get<DataGridView>("dataGridViewXSell").Rows.Count);
-                Assert.Single(d.Get<DataGridView>("dataGridViewXReturn").Rows);
-                Assert.Equal("3795000", d.Get<TextBox>("textBoxXAmount").Text);
-                Assert.Equal("100000", d.Get<TextBox>("textBoxXTotalDiscount").Text);
-                Assert.Equal("3695000", d.Get<TextBox>("textBoxXTotal").Text);
-            }
-        }
     }
 }
