@@ -118,6 +118,8 @@ namespace SynoTia.Tests
         {
             if (!Form.IsDisposed)
             {
+                // The product dialog lives as long as the form; it goes with it here.
+                Get<Form>("myFormInput").Dispose();
                 Form.Close();
                 Form.Dispose();
             }
