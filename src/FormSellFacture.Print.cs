@@ -58,7 +58,8 @@ namespace SynoTia
         //=========================================
         private void buttonXPrint_Click(object sender, EventArgs e)
         {
-            // The invoice is shown in a preview first; its print button sends it to the printer.
+            // The invoice is shown in a preview first; then, on Yes, it goes to the default printer
+            // (the preview's own print button does nothing under Mono).
             PrintDocument printDocumentFacture = new PrintDocument();
             printDocumentFacture.BeginPrint += delegate { printLineIndex = 0; };
             printDocumentFacture.PrintPage += printDocumentFacture_PrintPage;
@@ -66,6 +67,13 @@ namespace SynoTia
             printPreviewDialogFacture.Document = printDocumentFacture;
             printPreviewDialogFacture.ShowDialog();
             printPreviewDialogFacture.Dispose();
+            DialogResult result = MessageBox.Show("آیا مایل به چاپ فاکتور هستید؟", "", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1, MessageBoxOptions.RightAlign);
+            if (result == DialogResult.Yes)
+            {
+                // Mono's preview leaves its own (preview) controller on the document.
+                printDocumentFacture.PrintController = new StandardPrintController();
+                printDocumentFacture.Print();
+            }
             printDocumentFacture.Dispose();
         }
 
@@ -74,16 +82,33 @@ namespace SynoTia
         //=========================================
         private void printDocumentFacture_PrintPage(object sender, PrintPageEventArgs e)
         {
-            Graphics g = e.Graphics;
+            // The page is drawn on a white bitmap of 200 pixels an inch, then laid over the whole
+            // page (Mono's printer graphics put the text off from the lines and boxes). The bitmap
+            // is told 100 dpi and drawn on scaled by 2, so the drawing keeps its 1/100 inch and
+            // fonts in points (Mono's libgdiplus ignores PageScale).
+            Bitmap page = new Bitmap(e.PageBounds.Width * 2, e.PageBounds.Height * 2);
+            page.SetResolution(100, 100);
+            Graphics g = Graphics.FromImage(page);
+            g.Clear(Color.White);
+            g.ScaleTransform(2, 2);
+            e.HasMorePages = DrawFacturePage(g, e.MarginBounds);
+            g.Dispose();
+            e.Graphics.DrawImage(page, e.PageBounds);
+            page.Dispose();
+        }
+
+        // Draws one page within marginBounds; returns whether more pages follow.
+        private bool DrawFacturePage(Graphics g, Rectangle marginBounds)
+        {
             Font font = new Font("Tahoma", 9);
             Font boldFont = new Font("Tahoma", 9, FontStyle.Bold);
             StringFormat rtl = new StringFormat(StringFormatFlags.DirectionRightToLeft);
             StringFormat center = new StringFormat(StringFormatFlags.DirectionRightToLeft);
             center.Alignment = StringAlignment.Center;
-            float left = e.MarginBounds.Left, right = e.MarginBounds.Right, width = e.MarginBounds.Width;
-            float bottom = e.MarginBounds.Bottom - font.GetHeight(g);
+            float left = marginBounds.Left, right = marginBounds.Right, width = marginBounds.Width;
+            float bottom = marginBounds.Bottom - font.GetHeight(g);
             float lineHeight = font.GetHeight(g) + 3;
-            float y = e.MarginBounds.Top;
+            float y = marginBounds.Top;
 
             // The type follows the same order as the save: Virtual wins, then Pre, then Sell.
             bool sellSide = checkBoxXPre.Checked || checkBoxXSell.Checked || checkBoxXVirtual.Checked;
@@ -152,8 +177,7 @@ namespace SynoTia
                 {
                     if (y + lineHeight * 3 > bottom)
                     {
-                        e.HasMorePages = true;
-                        return;
+                        return true;
                     }
                     if (returnStarts)
                     {
@@ -166,8 +190,7 @@ namespace SynoTia
                 }
                 if (y + lineHeight > bottom)
                 {
-                    e.HasMorePages = true;
-                    return;
+                    return true;
                 }
                 DataGridViewRow r = rows[printLineIndex];
                 string[] cells = { Convert.ToString(r.Cells[0].Value), Convert.ToString(r.Cells[1].Value), Convert.ToString(r.Cells[2].Value), Convert.ToString(r.Cells[3].Value), Convert.ToString(r.Cells[4].Value), Convert.ToString(r.Cells[9].Value) };
@@ -196,10 +219,9 @@ namespace SynoTia
                     foot.Add("• " + o);
             string comments = "توضیحات: " + textBoxXComments.Text;
             float commentsHeight = g.MeasureString(comments, font, (int)width, rtl).Height;
-            if (y + foot.Count * lineHeight + commentsHeight > bottom && y > e.MarginBounds.Top)
+            if (y + foot.Count * lineHeight + commentsHeight > bottom && y > marginBounds.Top)
             {
-                e.HasMorePages = true;
-                return;
+                return true;
             }
             foreach (string s in foot)
             {
@@ -207,7 +229,8 @@ namespace SynoTia
                 y += lineHeight;
             }
             g.DrawString(comments, font, Brushes.Black, new RectangleF(left, y, width, commentsHeight), rtl);
-            g.DrawString(strVersion, new Font("Tahoma", 7), Brushes.Gray, new RectangleF(left, e.MarginBounds.Bottom, width, lineHeight), center);
+            g.DrawString(strVersion, new Font("Tahoma", 7), Brushes.Gray, new RectangleF(left, marginBounds.Bottom, width, lineHeight), center);
+            return false;
         }
 
         // One row of the lines table, its cells laid from the right edge.

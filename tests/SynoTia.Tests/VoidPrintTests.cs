@@ -1,6 +1,9 @@
 using System;
+using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Printing;
+using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Xunit;
 
@@ -51,8 +54,11 @@ namespace SynoTia.Tests
         }
 
         [Fact]
-        public void PrintPreviewsOnePageThatRendersAlikeEachTime()
+        public void PrintPreviewsOnePageThenPrintsItToThePdfPrinterOnYes()
         {
+            // The PDF printer (cups-pdf) writes the jobs of the user into ~/PDF.
+            DirectoryInfo folder = Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "PDF"));
+            DateTime clicked = DateTime.Now.AddSeconds(-1);
             using (FormDriver d = Load("7002"))
             {
                 // Answers the preview: renders its document twice (as the preview and then the
@@ -82,6 +88,7 @@ namespace SynoTia.Tests
                     }
                 };
                 timer.Start();
+                d.Reply = DialogResult.Yes;
                 d.Click("buttonXPrint_Click");
                 timer.Dispose();
 
@@ -89,6 +96,24 @@ namespace SynoTia.Tests
                 Assert.Equal(new[] { 1, 1 }, pageCount);
                 Assert.True(ink[0] > 2000, "blank page: " + ink[0]);
                 Assert.Equal(ink[0], ink[1]);
+                Assert.Equal(new[] { "آیا مایل به چاپ فاکتور هستید؟" }, d.Messages);
+
+                // cups-pdf writes the job a little later. Its page at 80 dpi holds about 0.7 of the
+                // ink of the preview (100 dpi); with the table's lines only it holds under 0.5.
+                int pdfInk = 0;
+                for (int i = 0; i < 40 && pdfInk == 0; i++)
+                {
+                    System.Threading.Thread.Sleep(500);
+                    FileInfo pdf = folder.GetFiles("*.pdf").Where(f => f.LastWriteTime > clicked).OrderBy(f => f.LastWriteTime).LastOrDefault();
+                    if (pdf == null)
+                        continue;
+                    Process.Start("pdftoppm", "-png -r 80 -singlefile \"" + pdf.FullName + "\" /tmp/synotia-print").WaitForExit();
+                    if (File.Exists("/tmp/synotia-print.png"))
+                        using (Bitmap page = new Bitmap("/tmp/synotia-print.png"))
+                            pdfInk = Ink(page);
+                    File.Delete("/tmp/synotia-print.png");
+                }
+                Assert.True(pdfInk > ink[0] * 3 / 5, "pdf ink: " + pdfInk + ", preview ink: " + ink[0]);
             }
         }
 
