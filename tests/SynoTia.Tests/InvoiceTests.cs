@@ -50,6 +50,7 @@ namespace SynoTia.Tests
             {
                 Assert.Equal(DateTime.Today, d.Get<FarsiLibrary.Win.Controls.FADatePicker>("faDatePickerDate").SelectedDateTime.Date);
                 Assert.Equal(2, d.Get<ComboBox>("comboBoxExSellerTel").Items.Count);
+                Assert.Equal("021-88880000", d.Get<ComboBox>("comboBoxExSellerTel").Text);
                 Assert.Contains("ولیعصر", d.Get<Label>("labelXSellerAddress").Text);
                 Assert.NotNull(d.Get<PictureBox>("pictureBoxSellerLogo").Image);
             }

@@ -9,6 +9,21 @@ namespace DevComponents.DotNetBar.Controls
     /// </summary>
     public class ComboBoxEx : ComboBox
     {
+        // A bound list shows its current row, as Windows Forms does; Mono's combo box loses it
+        // when the list behind it is reset (the seller's phones after the seller is read).
+        protected override void OnBindingContextChanged(System.EventArgs e)
+        {
+            base.OnBindingContextChanged(e);
+            if (DataManager != null)
+            {
+                DataManager.ItemChanged += delegate
+                {
+                    if (SelectedIndex == -1 && DataManager.Position >= 0 && DataManager.Position < Items.Count)
+                        SelectedIndex = DataManager.Position;
+                };
+            }
+        }
+
         protected override void OnDrawItem(DrawItemEventArgs e)
         {
             e.DrawBackground();
