@@ -31,7 +31,7 @@ namespace NorvivexProductSelect.frm
             MinimizeBox = false;
             MaximizeBox = false;
             ShowInTaskbar = false;
-            StartPosition = FormStartPosition.CenterParent;
+            StartPosition = FormStartPosition.CenterScreen;
             ClientSize = new Size(640, 390);
 
             DataTable products = new DataTable();
