@@ -30,9 +30,9 @@ mariadb $DB < db/schema.sql
 mariadb $DB < stubs/SqlServer/seed.sql
 
 # The printer's stand-in: CUPS with Debian's PDF printer (pages go to ~/PDF/)
-if ! lpstat -r >/dev/null 2>&1; then
+if ! lpstat -r 2>/dev/null | grep 'is running' >/dev/null; then
     (cupsd >/dev/null 2>&1 || true)
-    for i in $(seq 20); do lpstat -r >/dev/null 2>&1 && break; sleep 1; done
+    for i in $(seq 20); do lpstat -r 2>/dev/null | grep 'is running' >/dev/null && break; sleep 1; done
 fi
 lpstat -p PDF >/dev/null 2>&1 || lpadmin -p PDF -v cups-pdf:/ -E -P /usr/share/ppd/cups-pdf/CUPS-PDF_opt.ppd
 lpadmin -d PDF
