@@ -26,8 +26,8 @@ mariadb -e "CREATE USER IF NOT EXISTS 'synotia'@'localhost' IDENTIFIED BY 'synot
     CREATE USER IF NOT EXISTS 'synotia'@'127.0.0.1' IDENTIFIED BY 'synotia';
     GRANT ALL ON $DB.* TO 'synotia'@'localhost'; GRANT ALL ON $DB.* TO 'synotia'@'127.0.0.1';
     DROP DATABASE IF EXISTS $DB; CREATE DATABASE $DB CHARACTER SET utf8mb4 COLLATE utf8mb4_unicode_ci;"
-mariadb $DB < db/schema.sql
-mariadb $DB < stubs/SqlServer/seed.sql
+mariadb --default-character-set=utf8mb4 $DB < db/schema.sql
+mariadb --default-character-set=utf8mb4 $DB < stubs/SqlServer/seed.sql
 
 # The printer's stand-in: CUPS with Debian's PDF printer (pages go to ~/PDF/)
 if ! lpstat -r 2>/dev/null | grep 'is running' >/dev/null; then
