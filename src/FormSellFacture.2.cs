@@ -110,6 +110,8 @@ namespace SynoTia
                 // Every printed comment starts checked.
                 this.checkedListBoxDynamicComments.Items.Add(dr.Comment, true);
             }
+            // Mono paints the last item added to a shown list before its check is set.
+            this.checkedListBoxDynamicComments.Invalidate();
             // Same default as the purchase combo: the list needs at least two requesters.
             comboBoxExRequester.SelectedIndex = 1;
             textBoxXFactureNO.Select();
