@@ -110,12 +110,9 @@ namespace SynoTia
             float lineHeight = font.GetHeight(g) + 3;
             float y = marginBounds.Top;
 
-            // The type follows the same order as the save: Virtual wins, then Pre, then Sell.
-            bool sellSide = checkBoxXPre.Checked || checkBoxXSell.Checked || checkBoxXVirtual.Checked;
-            string title = "فاکتور خرید";
-            if (checkBoxXSell.Checked) title = "فاکتور فروش";
-            if (checkBoxXPre.Checked) title = "پیش فاکتور";
-            if (checkBoxXVirtual.Checked) title = "فاکتور صوری";
+            // The four type boxes keep one checked and give the form its type's title.
+            bool sellSide = !checkBoxXBuy.Checked;
+            string title = this.Text;
 
             // Sell lines and then return lines; both grids hold name, serial, count, price,
             // discount in cells 0-4 and the comment in cell 9.
