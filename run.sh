@@ -1,8 +1,9 @@
 #!/usr/bin/env bash
 # One command for everything: installs what is missing, starts MariaDB, the SQL Server stand-in
-# (stubs/SqlServer) and CUPS with its PDF printer, loads a fresh database, builds, then
-#   ./run.sh test    runs the tests under Xvfb
-#   ./run.sh start   starts the program, signed in as the seeded user (user 1, password synotia)
+# (stubs/SqlServer) and CUPS with its PDF printer, loads the database, builds, then
+#   ./run.sh test    loads a fresh database and runs the tests under Xvfb
+#   ./run.sh start   keeps the database if it exists (its saved invoices stay), loads it otherwise,
+#                    and starts the program, signed in as the seeded user (user 1, password synotia)
 set -euo pipefail
 cd "$(dirname "$0")"
 mode=${1:-test}
@@ -16,7 +17,8 @@ if [ -n "$missing" ]; then
     DEBIAN_FRONTEND=noninteractive apt-get install -y -qq $missing >/dev/null
 fi
 
-# MariaDB, with the program's SQL login and a fresh database holding the schema and the seed rows
+# MariaDB, with the program's SQL login and the database holding the schema and the seed rows:
+# loaded fresh for the tests, and for the program only when it does not exist yet
 if ! mariadb -e 'SELECT 1' >/dev/null 2>&1; then
     mkdir -p /run/mysqld && chown mysql:mysql /run/mysqld
     (mysqld_safe --user=mysql >/dev/null 2>&1 &)
@@ -24,10 +26,12 @@ if ! mariadb -e 'SELECT 1' >/dev/null 2>&1; then
 fi
 mariadb -e "CREATE USER IF NOT EXISTS 'synotia'@'localhost' IDENTIFIED BY 'synotia';
     CREATE USER IF NOT EXISTS 'synotia'@'127.0.0.1' IDENTIFIED BY 'synotia';
-    GRANT ALL ON $DB.* TO 'synotia'@'localhost'; GRANT ALL ON $DB.* TO 'synotia'@'127.0.0.1';
-    DROP DATABASE IF EXISTS $DB; CREATE DATABASE $DB CHARACTER SET utf8mb4 COLLATE utf8mb4_unicode_ci;"
-mariadb --default-character-set=utf8mb4 $DB < db/schema.sql
-mariadb --default-character-set=utf8mb4 $DB < stubs/SqlServer/seed.sql
+    GRANT ALL ON $DB.* TO 'synotia'@'localhost'; GRANT ALL ON $DB.* TO 'synotia'@'127.0.0.1';"
+if [ "$mode" = test ] || ! mariadb -e "USE $DB" 2>/dev/null; then
+    mariadb -e "DROP DATABASE IF EXISTS $DB; CREATE DATABASE $DB CHARACTER SET utf8mb4 COLLATE utf8mb4_unicode_ci;"
+    mariadb --default-character-set=utf8mb4 $DB < db/schema.sql
+    mariadb --default-character-set=utf8mb4 $DB < stubs/SqlServer/seed.sql
+fi
 
 # The printer's stand-in: CUPS with Debian's PDF printer (pages go to ~/PDF/)
 if ! lpstat -r 2>/dev/null | grep 'is running' >/dev/null; then
