@@ -165,8 +165,14 @@ namespace SynoTia
                 myCommand.Parameters.AddWithValue("@LastNO", textBoxXFactureNO.Text);
                 myCommand.Connection = myConnection;
                 myConnection.Open();
-                myCommand.ExecuteNonQuery();
-                myConnection.Close();
+                try
+                {
+                    myCommand.ExecuteNonQuery();
+                }
+                finally
+                {
+                    myConnection.Close();
+                }
             }
         }
 
@@ -190,7 +196,7 @@ namespace SynoTia
                 DialogResult result = MessageBox.Show("آیا مایل به اصلاح فاکتور هستید؟", "", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1, MessageBoxOptions.RightAlign);
                 // Only a Yes answer saves; any other answer rolls back and asks for a new invoice
                 // number.
-                if (System.Windows.Forms.DialogResult.OK == result)
+                if (System.Windows.Forms.DialogResult.Yes == result)
                     flagIsDoneBuy = true;
                 if (result == DialogResult.Yes)
                 {
@@ -247,6 +253,7 @@ namespace SynoTia
                     MessageBox.Show("ثبت انجام نشد\n" + ee.Message, "Rollback", MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1, MessageBoxOptions.RightAlign);
                 }
             }
+            myApConnection.Close();
         }
         private bool IsValuesValid()
         {
@@ -255,6 +262,11 @@ namespace SynoTia
             SqlCommand myCommand = myApConnection.CreateCommand();
             myCommand.CommandText = "ALTER TABLE [tblSTORE_SellFacturesDetails] NOCHECK CONSTRAINT FK_tblSTORE_SellFacturesDetails_tblSTORE_SellFacture;";
             myCommand.ExecuteNonQuery();
+            // With no transaction here the switch would outlast this check, so it is switched
+            // back on before the connection is closed.
+            myCommand.CommandText = "ALTER TABLE [tblSTORE_SellFacturesDetails] CHECK CONSTRAINT FK_tblSTORE_SellFacturesDetails_tblSTORE_SellFacture;";
+            myCommand.ExecuteNonQuery();
+            myApConnection.Close();
 
             // An empty number is rejected before any type-specific check, so the checks below
             // always have a number to compare.
@@ -268,6 +280,12 @@ namespace SynoTia
             {
                 if (!IsFactureLoaded)
                 {
+                    // Checked before the combo's index is read below: -1 means nothing was picked.
+                    if (comboBoxExSellerBuy.Text == "" || comboBoxExSellerBuy.SelectedIndex < 0)
+                    {
+                        MessageBox.Show(@"فیلد شرکتها-افراد غیر معتبر است");
+                        return false;
+                    }
                     // Combo index is used directly as a row index into Quarantine. This holds only
                     // while the combo items are added one per row in table order, as in the Load
                     // handler.
@@ -283,11 +301,6 @@ namespace SynoTia
                     if (dt.Rows.Count != 1)
                     {
                         MessageBox.Show(@"شرکت - فرد در قرنطینۀ درخواستگر نیست");
-                        return false;
-                    }
-                    if (comboBoxExSellerBuy.Text == "")
-                    {
-                        MessageBox.Show(@"فیلد شرکتها-افراد غیر معتبر است");
                         return false;
                     }
                     if (comboBoxExRequesterBuy.Text == "")
@@ -339,6 +352,12 @@ namespace SynoTia
             {
                 if (!IsFactureLoaded)
                 {
+                    // Checked before the combo's index is read below: -1 means nothing was picked.
+                    if (comboBoxExPurchaserName.Text == "" || comboBoxExPurchaserName.SelectedIndex < 0)
+                    {
+                        MessageBox.Show(@"فیلد شرکتها-افراد غیر معتبر است");
+                        return false;
+                    }
                     // Same index-to-row rule as for the purchase branch, using comboBoxExRequester
                     // filled in the Shown handler.
                     int iid = (int)myForeignDataset.Tables["Quarantine"].Rows[comboBoxExRequester.SelectedIndex]["iId"];
@@ -356,11 +375,6 @@ namespace SynoTia
                         return false;
                     }
 
-                    if (comboBoxExPurchaserName.Text == "")
-                    {
-                        MessageBox.Show(@"فیلد شرکتها-افراد غیر معتبر است");
-                        return false;
-                    }
                     if (comboBoxExRequester.Text == "")
                     {
                         MessageBox.Show(@"فیلد درخواستگر غیر معتبر است");

@@ -419,7 +419,7 @@ namespace SynoTia
                             // Checked comments are found by their text, and the ID in column 0 is
                             // appended with a trailing comma. This produces the "id,id," form that
                             // IsFactureExist parses.
-                            DataRow[] dynamicCommentIDRow = NorvivexCoDataSet.tblSTORE_DynamicComments.Select("[Comment] = '" + o + "'");
+                            DataRow[] dynamicCommentIDRow = NorvivexCoDataSet.tblSTORE_DynamicComments.Select("[Comment] = '" + o.ToString().Replace("'", "''") + "'");
                             newRow.DynamicCommentIDs += dynamicCommentIDRow[0].ItemArray[0] + ",";
                         }
                     }
@@ -436,13 +436,13 @@ namespace SynoTia
                     // ---------------
                     string RestoreCommand = sqlcommand.CommandText;
 
-                    // IDENT_CURRENT gives the last identity generated for this table in any
-                    // session. It is read on the same command right after the insert. CommandText
-                    // is saved first and put back afterwards, so the command is left as it was
-                    // found.
-                    sqlcommand.CommandText = "SELECT IDENT_CURRENT('tblSTORE_SellFacture') AS Expr1";
-                    // IDENT_CURRENT returns numeric, which arrives as decimal, so this cast
-                    // matches.
+                    // @@IDENTITY gives the last identity generated in this session, so another
+                    // user's insert cannot take its place (SCOPE_IDENTITY would be NULL here, as
+                    // the insert ran in sp_executesql's own scope). It is read on the same command
+                    // right after the insert. CommandText is saved first and put back afterwards,
+                    // so the command is left as it was found.
+                    sqlcommand.CommandText = "SELECT @@IDENTITY AS Expr1";
+                    // @@IDENTITY returns numeric, which arrives as decimal, so this cast matches.
                     decimal PID = (decimal)sqlcommand.ExecuteScalar();
 
 
@@ -475,7 +475,7 @@ namespace SynoTia
                     string RestoreCommand = sqlcommand.CommandText;
 
 
-                    sqlcommand.CommandText = "SELECT IDENT_CURRENT('tblSTORE_SellFacture') AS Expr1";
+                    sqlcommand.CommandText = "SELECT @@IDENTITY AS Expr1";
                     decimal PID = (decimal)sqlcommand.ExecuteScalar();
 
 
@@ -566,7 +566,7 @@ namespace SynoTia
                     {
                         if (checkedListBoxDynamicComments.GetItemChecked(checkedListBoxDynamicComments.FindStringExact(o.ToString())) == true)
                         {
-                            DataRow[] dynamicCommentIDRow = NorvivexCoDataSet.tblSTORE_DynamicComments.Select("[Comment] = '" + o + "'");
+                            DataRow[] dynamicCommentIDRow = NorvivexCoDataSet.tblSTORE_DynamicComments.Select("[Comment] = '" + o.ToString().Replace("'", "''") + "'");
                             editedRow.DynamicCommentIDs += dynamicCommentIDRow[0].ItemArray[0] + ",";
                         }
                     }
@@ -592,6 +592,7 @@ namespace SynoTia
                     // index into Quarantine.
                     editedRow.RequesterID = (int)myForeignDataset.Tables["Quarantine"].Rows[comboBoxExRequesterBuy.SelectedIndex]["iId"];
                     editedRow.RequesterName = comboBoxExRequesterBuy.Text;
+                    editedRow.PurchaserCPID = (int)this.ComboBoxSelRows[comboBoxExSellerBuy.SelectedIndex]["iId"];
                     editedRow.DynamicCommentIDs = "";
                     editedRow.Title = "فاکتور خرید";
 
@@ -637,7 +638,7 @@ namespace SynoTia
 
                     // The product is matched by its exact name in GroupComponentProduct, and the
                     // ID is taken from column 0.
-                    DataRow[] _productGroupRow = myForeignDataset.Tables["GroupComponentProduct"].Select("chName = '" + dgvr.Cells["ColumnXStuffName"].Value + "'");
+                    DataRow[] _productGroupRow = myForeignDataset.Tables["GroupComponentProduct"].Select("chName = '" + Convert.ToString(dgvr.Cells["ColumnXStuffName"].Value).Replace("'", "''") + "'");
                     
                     if (_productGroupRow.Length < 1)
                     {
@@ -723,7 +724,7 @@ namespace SynoTia
                         _row.HasSerial = Convert.ToBoolean(dgvr.Cells["ColumnXRHasSerial"].Value);
                     }
 
-                    DataRow[] _productGroupRow = myForeignDataset.Tables["GroupComponentProduct"].Select("chName = '" + dgvr.Cells["ColumnXRStuffName"].Value + "'");
+                    DataRow[] _productGroupRow = myForeignDataset.Tables["GroupComponentProduct"].Select("chName = '" + Convert.ToString(dgvr.Cells["ColumnXRStuffName"].Value).Replace("'", "''") + "'");
                     _row.StuffID = (int)_productGroupRow[0].ItemArray[0];
 
                     if (dgvr.Cells["ColumnXRSerialNO"].Value != null)

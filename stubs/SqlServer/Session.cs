@@ -256,8 +256,8 @@ static class SqlText
     static readonly Regex Constraint = new(
         $@"\bALTER\s+TABLE\s+{Name}\s+(?:WITH\s+(?:NO)?CHECK\s+)?(NO)?CHECK\s+CONSTRAINT\s+{Name}(?:\s*,\s*{Name})*", Options);
 
-    // IDENT_CURRENT('t') -> the table's next AUTO_INCREMENT value minus one, as DECIMAL(38,0) like SQL Server's numeric.
-    static readonly Regex IdentCurrent = new(@"\bIDENT_CURRENT\s*\(\s*N?'([^']*)'\s*\)", Options);
+    // @@IDENTITY -> this connection's last AUTO_INCREMENT value, as DECIMAL(38,0) like SQL Server's numeric.
+    static readonly Regex Identity = new(@"@@IDENTITY\b", Options);
 
     // SET FMTONLY / NO_BROWSETABLE ON|OFF, which SqlClient puts around schema-only and key-info reads -> dropped
     // (the rows then come too, and no key-column information is given).
@@ -268,12 +268,7 @@ static class SqlText
         sql = ClientOptions.Replace(sql, "");
         sql = Dbo.Replace(sql, "");
         sql = Constraint.Replace(sql, m => $"SET foreign_key_checks={(m.Groups[1].Success ? 0 : 1)}");
-        return IdentCurrent.Replace(sql, m =>
-        {
-            string table = m.Groups[1].Value.Split('.')[^1].Trim('[', ']', '`', '"', ' ');
-            return "(SELECT CAST(AUTO_INCREMENT - 1 AS DECIMAL(38,0)) FROM information_schema.TABLES " +
-                   $"WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = '{table}')";
-        });
+        return Identity.Replace(sql, "CAST(LAST_INSERT_ID() AS DECIMAL(38,0))");
     }
 
     /// <summary>Splits on ';' outside quotes, brackets and comments; drops empty statements.</summary>

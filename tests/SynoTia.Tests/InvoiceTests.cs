@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Data.SqlClient;
+using System.Threading;
 using System.Windows.Forms;
 using Norvivex_Developers;
 using Xunit;
@@ -43,6 +44,20 @@ namespace SynoTia.Tests
             return FormDriver.Scalar(sql);
         }
 
+        // Sessions the server still has once the pool has let its idle connections go: those the
+        // form left open (the count takes one session itself).
+        static int OpenSessions(int expected)
+        {
+            int count = 0;
+            for (int i = 0; i < 30 && count != expected; i++)
+            {
+                SqlConnection.ClearAllPools();
+                Thread.Sleep(100);
+                count = Convert.ToInt32(Db("SELECT COUNT(*) FROM information_schema.PROCESSLIST WHERE USER = 'synotia'"));
+            }
+            return count;
+        }
+
         [Fact]
         public void FormOpensWithTodaysDateAndTheSeller()
         {
@@ -62,8 +77,10 @@ namespace SynoTia.Tests
             using (FormDriver d = new FormDriver())
             {
                 FillSale(d, "4001");
+                int sessions = OpenSessions(1);
                 d.Click("buttonXSave_Click");
                 Assert.Equal(new[] { Success }, d.Messages);
+                Assert.Equal(sessions, OpenSessions(sessions));
                 Assert.False(d.Get<Button>("buttonXSave").Enabled);
                 Assert.False(d.Get<Button>("buttonXFactureNOSearch").Enabled);
                 Assert.True(d.Get<Button>("buttonXPrint").Enabled);
@@ -116,9 +133,17 @@ namespace SynoTia.Tests
             using (FormDriver d = new FormDriver())
             {
                 d.Click("buttonXSave_Click");
+                d.Type("textBoxXFactureNO", "4020");
+                d.Click("buttonXSave_Click");
                 FillSale(d, "4020");
                 d.Click("buttonXSave_Click");
-                Assert.Equal(new[] { "شماره فاکتور را تصحیح کنید", Success }, d.Messages);
+                Assert.Equal(new[] { "شماره فاکتور را تصحیح کنید", "فیلد شرکتها-افراد غیر معتبر است", Success }, d.Messages);
+            }
+            using (FormDriver d = new FormDriver(buy: true))
+            {
+                d.Type("textBoxXFactureNO", "4022");
+                d.Click("buttonXSave_Click");
+                Assert.Equal(new[] { "فیلد شرکتها-افراد غیر معتبر است" }, d.Messages);
             }
             using (FormDriver d = new FormDriver())
             {
@@ -197,7 +222,7 @@ namespace SynoTia.Tests
         }
 
         [Fact]
-        public void ChangingALoadedPurchaseKeepsItsRequester()
+        public void ChangingALoadedPurchaseKeepsItsRequesterAndSavesItsSeller()
         {
             using (FormDriver d = new FormDriver(buy: true))
             {
@@ -209,12 +234,50 @@ namespace SynoTia.Tests
             {
                 d.Type("textBoxXFactureNO", "4050");
                 d.Click("buttonXFactureNOSearch_Click");
+                d.Get<ComboBox>("comboBoxExSellerBuy").Text = "شرکت نوین صنعت";
+                d.Click("buttonX1_Click");
+                d.Get<ComboBox>("comboBoxExSellerBuy").SelectedIndex = 0;
                 d.Reply = DialogResult.Yes;
                 d.Click("buttonXSave_Click");
                 Assert.Contains(Success, d.Messages);
             }
             Assert.Equal(1, Convert.ToInt32(Db("SELECT [RequesterID] FROM [tblSTORE_SellFacture] WHERE [FactureNO] = 4050")));
             Assert.Equal("علی ، رضایی", Db("SELECT [RequesterName] FROM [tblSTORE_SellFacture] WHERE [FactureNO] = 4050"));
+            Assert.Equal(4, Convert.ToInt32(Db("SELECT [PurchaserCPID] FROM [tblSTORE_SellFacture] WHERE [FactureNO] = 4050")));
+        }
+
+        [Fact]
+        public void LinesStayWithTheirInvoiceWhenAnotherUserSavesAtTheSameTime()
+        {
+            foreach (bool buy in new[] { false, true })
+            {
+                string number = buy ? "4061" : "4060";
+                using (SqlConnection other = new SqlConnection(FormDriver.Con))
+                using (FormDriver d = new FormDriver(buy))
+                {
+                    // The other user's locking read holds the form's header insert, its FormID
+                    // already given, until the other user has saved an invoice of their own.
+                    other.Open();
+                    SqlTransaction transaction = other.BeginTransaction(IsolationLevel.RepeatableRead);
+                    new SqlCommand("SELECT [FormID] FROM [tblSTORE_SellFacture] FOR UPDATE", other, transaction).ExecuteNonQuery();
+                    Thread otherUser = new Thread(() =>
+                    {
+                        for (int i = 0; i < 100 && Convert.ToInt32(Db("SELECT COUNT(*) FROM information_schema.PROCESSLIST WHERE INFO LIKE 'INSERT INTO [tblSTORE_SellFacture] (%'")) == 0; i++)
+                            Thread.Sleep(100);
+                        new SqlCommand("INSERT INTO [tblSTORE_SellFacture] ([FactureNO], [IsPre], [Title]) VALUES (4069, 0, 'other')", other, transaction).ExecuteNonQuery();
+                        transaction.Commit();
+                    });
+                    otherUser.Start();
+                    if (buy)
+                        FillBuy(d, number);
+                    else
+                        FillSale(d, number);
+                    d.Click("buttonXSave_Click");
+                    otherUser.Join();
+                    Assert.Equal(new[] { Success }, d.Messages);
+                }
+                Assert.Equal(1, Convert.ToInt32(Db("SELECT COUNT(*) FROM [tblSTORE_SellFacturesDetails] d JOIN [tblSTORE_SellFacture] f ON d.[ParentFactureID] = f.[FormID] WHERE f.[FactureNO] = " + number)));
+            }
         }
 
         [Fact]
