@@ -19,7 +19,7 @@ namespace SynoTia
             this.tblSTORE_DynamicNameLogoTableAdapter=new SynoTia.NorvivexCoDataSetTableAdapters.tblSTORE_DynamicNameLogoTableAdapter();
             this.tableLayoutPanel1=new System.Windows.Forms.TableLayoutPanel();
             this.panelEx3=new DevComponents.DotNetBar.PanelEx();
-            this.buttonX3=new DevComponents.DotNetBar.ButtonX();
+            this.buttonXExit=new DevComponents.DotNetBar.ButtonX();
             this.textBoxXComments=new DevComponents.DotNetBar.Controls.TextBoxX();
             this.buttonXDelete=new DevComponents.DotNetBar.ButtonX();
             this.labelXComments=new DevComponents.DotNetBar.LabelX();
@@ -100,10 +100,10 @@ namespace SynoTia
             this.labelXDate=new DevComponents.DotNetBar.LabelX();
             this.panelEx4=new DevComponents.DotNetBar.PanelEx();
             this.labelX1=new DevComponents.DotNetBar.LabelX();
-            this.buttonX1=new DevComponents.DotNetBar.ButtonX();
-            this.buttonX2=new DevComponents.DotNetBar.ButtonX();
+            this.buttonXFindCPBuy=new DevComponents.DotNetBar.ButtonX();
+            this.buttonXRefreshCPBuy=new DevComponents.DotNetBar.ButtonX();
             this.labelX2=new DevComponents.DotNetBar.LabelX();
-            this.progressBarX1=new DevComponents.DotNetBar.Controls.ProgressBarX();
+            this.progressBarXCompanyPersonBuy=new DevComponents.DotNetBar.Controls.ProgressBarX();
             this.comboBoxExRequesterBuy=new DevComponents.DotNetBar.Controls.ComboBoxEx();
             this.labelX3=new DevComponents.DotNetBar.LabelX();
             this.labelX4=new DevComponents.DotNetBar.LabelX();
@@ -205,7 +205,7 @@ namespace SynoTia
             // 
             this.panelEx3.CanvasColor=System.Drawing.SystemColors.Control;
             this.panelEx3.ColorSchemeStyle=DevComponents.DotNetBar.eDotNetBarStyle.Office2007;
-            this.panelEx3.Controls.Add(this.buttonX3);
+            this.panelEx3.Controls.Add(this.buttonXExit);
             this.panelEx3.Controls.Add(this.textBoxXComments);
             this.panelEx3.Controls.Add(this.buttonXDelete);
             this.panelEx3.Controls.Add(this.labelXComments);
@@ -222,17 +222,17 @@ namespace SynoTia
             this.panelEx3.Style.GradientAngle=90;
             this.panelEx3.TabIndex=69;
             // 
-            // buttonX3
+            // buttonXExit
             // 
-            this.buttonX3.AccessibleRole=System.Windows.Forms.AccessibleRole.PushButton;
-            this.buttonX3.Anchor=((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom|System.Windows.Forms.AnchorStyles.Left)));
-            this.buttonX3.Image=((System.Drawing.Image)(resources.GetObject("buttonX3.Image")));
-            this.buttonX3.Location=new System.Drawing.Point(144,38);
-            this.buttonX3.Name="buttonX3";
-            this.buttonX3.Size=new System.Drawing.Size(115,30);
-            this.buttonX3.TabIndex=67;
-            this.buttonX3.Text="خروج";
-            this.buttonX3.Click+=new System.EventHandler(this.buttonXExit_Click);
+            this.buttonXExit.AccessibleRole=System.Windows.Forms.AccessibleRole.PushButton;
+            this.buttonXExit.Anchor=((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom|System.Windows.Forms.AnchorStyles.Left)));
+            this.buttonXExit.Image=((System.Drawing.Image)(resources.GetObject("buttonXExit.Image")));
+            this.buttonXExit.Location=new System.Drawing.Point(144,38);
+            this.buttonXExit.Name="buttonXExit";
+            this.buttonXExit.Size=new System.Drawing.Size(115,30);
+            this.buttonXExit.TabIndex=67;
+            this.buttonXExit.Text="خروج";
+            this.buttonXExit.Click+=new System.EventHandler(this.buttonXExit_Click);
             // 
             // textBoxXComments
             // 
@@ -1204,10 +1204,10 @@ namespace SynoTia
             this.panelEx4.CanvasColor=System.Drawing.SystemColors.Control;
             this.panelEx4.ColorSchemeStyle=DevComponents.DotNetBar.eDotNetBarStyle.Office2007;
             this.panelEx4.Controls.Add(this.labelX1);
-            this.panelEx4.Controls.Add(this.buttonX1);
-            this.panelEx4.Controls.Add(this.buttonX2);
+            this.panelEx4.Controls.Add(this.buttonXFindCPBuy);
+            this.panelEx4.Controls.Add(this.buttonXRefreshCPBuy);
             this.panelEx4.Controls.Add(this.labelX2);
-            this.panelEx4.Controls.Add(this.progressBarX1);
+            this.panelEx4.Controls.Add(this.progressBarXCompanyPersonBuy);
             this.panelEx4.Controls.Add(this.comboBoxExRequesterBuy);
             this.panelEx4.Controls.Add(this.labelX3);
             this.panelEx4.Controls.Add(this.labelX4);
@@ -1241,31 +1241,31 @@ namespace SynoTia
             this.labelX1.TabIndex=66;
             this.labelX1.Text=" تلفن همراه :";
             // 
-            // buttonX1
+            // buttonXFindCPBuy
             // 
-            this.buttonX1.AccessibleRole=System.Windows.Forms.AccessibleRole.PushButton;
-            this.buttonX1.ColorTable=DevComponents.DotNetBar.eButtonColor.OrangeWithBackground;
-            this.buttonX1.Image=((System.Drawing.Image)(resources.GetObject("buttonX1.Image")));
-            this.buttonX1.ImageFixedSize=new System.Drawing.Size(15,15);
-            this.buttonX1.Location=new System.Drawing.Point(190,33);
-            this.buttonX1.Name="buttonX1";
-            this.buttonX1.Size=new System.Drawing.Size(24,20);
-            this.buttonX1.TabIndex=65;
-            this.buttonX1.Tooltip="جستجو";
-            this.buttonX1.Click+=new System.EventHandler(this.buttonX1_Click);
+            this.buttonXFindCPBuy.AccessibleRole=System.Windows.Forms.AccessibleRole.PushButton;
+            this.buttonXFindCPBuy.ColorTable=DevComponents.DotNetBar.eButtonColor.OrangeWithBackground;
+            this.buttonXFindCPBuy.Image=((System.Drawing.Image)(resources.GetObject("buttonXFindCPBuy.Image")));
+            this.buttonXFindCPBuy.ImageFixedSize=new System.Drawing.Size(15,15);
+            this.buttonXFindCPBuy.Location=new System.Drawing.Point(190,33);
+            this.buttonXFindCPBuy.Name="buttonXFindCPBuy";
+            this.buttonXFindCPBuy.Size=new System.Drawing.Size(24,20);
+            this.buttonXFindCPBuy.TabIndex=65;
+            this.buttonXFindCPBuy.Tooltip="جستجو";
+            this.buttonXFindCPBuy.Click+=new System.EventHandler(this.buttonXFindCPBuy_Click);
             // 
-            // buttonX2
+            // buttonXRefreshCPBuy
             // 
-            this.buttonX2.AccessibleRole=System.Windows.Forms.AccessibleRole.PushButton;
-            this.buttonX2.ColorTable=DevComponents.DotNetBar.eButtonColor.OrangeWithBackground;
-            this.buttonX2.Image=((System.Drawing.Image)(resources.GetObject("buttonX2.Image")));
-            this.buttonX2.ImageFixedSize=new System.Drawing.Size(15,15);
-            this.buttonX2.Location=new System.Drawing.Point(165,33);
-            this.buttonX2.Name="buttonX2";
-            this.buttonX2.Size=new System.Drawing.Size(24,20);
-            this.buttonX2.TabIndex=64;
-            this.buttonX2.Tooltip="بازیابی تمامی رکوردها";
-            this.buttonX2.Click+=new System.EventHandler(this.buttonX2_Click);
+            this.buttonXRefreshCPBuy.AccessibleRole=System.Windows.Forms.AccessibleRole.PushButton;
+            this.buttonXRefreshCPBuy.ColorTable=DevComponents.DotNetBar.eButtonColor.OrangeWithBackground;
+            this.buttonXRefreshCPBuy.Image=((System.Drawing.Image)(resources.GetObject("buttonXRefreshCPBuy.Image")));
+            this.buttonXRefreshCPBuy.ImageFixedSize=new System.Drawing.Size(15,15);
+            this.buttonXRefreshCPBuy.Location=new System.Drawing.Point(165,33);
+            this.buttonXRefreshCPBuy.Name="buttonXRefreshCPBuy";
+            this.buttonXRefreshCPBuy.Size=new System.Drawing.Size(24,20);
+            this.buttonXRefreshCPBuy.TabIndex=64;
+            this.buttonXRefreshCPBuy.Tooltip="بازیابی تمامی رکوردها";
+            this.buttonXRefreshCPBuy.Click+=new System.EventHandler(this.buttonXRefreshCPBuy_Click);
             // 
             // labelX2
             // 
@@ -1278,20 +1278,20 @@ namespace SynoTia
             this.labelX2.TabIndex=38;
             this.labelX2.Text=" پرسنل درخواست کننده :";
             // 
-            // progressBarX1
+            // progressBarXCompanyPersonBuy
             // 
-            this.progressBarX1.Anchor=((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top|System.Windows.Forms.AnchorStyles.Left)
+            this.progressBarXCompanyPersonBuy.Anchor=((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top|System.Windows.Forms.AnchorStyles.Left)
             |System.Windows.Forms.AnchorStyles.Right)));
-            this.progressBarX1.BackColor=System.Drawing.Color.Transparent;
-            this.progressBarX1.Location=new System.Drawing.Point(220,32);
-            this.progressBarX1.Name="progressBarX1";
-            this.progressBarX1.RightToLeft=System.Windows.Forms.RightToLeft.Yes;
-            this.progressBarX1.Size=new System.Drawing.Size(394,20);
-            this.progressBarX1.TabIndex=36;
-            this.progressBarX1.Text="Reading From CompanyPerson Table, Please Wait...";
-            this.progressBarX1.TextVisible=true;
-            this.progressBarX1.Value=50;
-            this.progressBarX1.Visible=false;
+            this.progressBarXCompanyPersonBuy.BackColor=System.Drawing.Color.Transparent;
+            this.progressBarXCompanyPersonBuy.Location=new System.Drawing.Point(220,32);
+            this.progressBarXCompanyPersonBuy.Name="progressBarXCompanyPersonBuy";
+            this.progressBarXCompanyPersonBuy.RightToLeft=System.Windows.Forms.RightToLeft.Yes;
+            this.progressBarXCompanyPersonBuy.Size=new System.Drawing.Size(394,20);
+            this.progressBarXCompanyPersonBuy.TabIndex=36;
+            this.progressBarXCompanyPersonBuy.Text="Reading From CompanyPerson Table, Please Wait...";
+            this.progressBarXCompanyPersonBuy.TextVisible=true;
+            this.progressBarXCompanyPersonBuy.Value=50;
+            this.progressBarXCompanyPersonBuy.Visible=false;
             // 
             // comboBoxExRequesterBuy
             // 
@@ -1402,7 +1402,7 @@ namespace SynoTia
             this.comboBoxExSellerBuy.Size=new System.Drawing.Size(407,20);
             this.comboBoxExSellerBuy.Sorted=true;
             this.comboBoxExSellerBuy.TabIndex=33;
-            this.comboBoxExSellerBuy.SelectedIndexChanged+=new System.EventHandler(this.comboBoxExPurchaserNameBuy_SelectedIndexChanged);
+            this.comboBoxExSellerBuy.SelectedIndexChanged+=new System.EventHandler(this.comboBoxExSellerBuy_SelectedIndexChanged);
             // 
             // panelExComments
             // 

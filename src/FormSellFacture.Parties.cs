@@ -73,12 +73,12 @@ namespace SynoTia
 
         // The purchase panel's search and refresh buttons: the purchase side is the active one
         // while that panel shows.
-        private void buttonX1_Click(object sender, EventArgs e)
+        private void buttonXFindCPBuy_Click(object sender, EventArgs e)
         {
             buttonXFindCP_Click(sender, e);
         }
 
-        private void buttonX2_Click(object sender, EventArgs e)
+        private void buttonXRefreshCPBuy_Click(object sender, EventArgs e)
         {
             buttonXRefreshCP_Click(sender, e);
         }
@@ -90,7 +90,7 @@ namespace SynoTia
         private void FillCompanyPerson(string strName)
         {
             ComboBoxEx comboBoxParty = checkBoxXBuy.Checked ? comboBoxExSellerBuy : comboBoxExPurchaserName;
-            ProgressBarX progressBarParty = checkBoxXBuy.Checked ? progressBarX1 : progressBarXCompanyPerson;
+            ProgressBarX progressBarParty = checkBoxXBuy.Checked ? progressBarXCompanyPersonBuy : progressBarXCompanyPerson;
             string strText = comboBoxParty.Text;
             progressBarParty.Visible = true;
             progressBarParty.Refresh();
@@ -132,7 +132,7 @@ namespace SynoTia
             progressBarParty.Visible = false;
         }
 
-        private void comboBoxExPurchaserNameBuy_SelectedIndexChanged(object sender, EventArgs e)
+        private void comboBoxExSellerBuy_SelectedIndexChanged(object sender, EventArgs e)
         {
             DataRow drSeller = ComboBoxSelRows[comboBoxExSellerBuy.SelectedIndex];
             labelXAddressSell.Text = drSeller.ItemArray[22].ToString();

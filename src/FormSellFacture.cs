@@ -184,10 +184,10 @@ namespace SynoTia
         private DevComponents.DotNetBar.Controls.TextBoxX textBoxXTotal;
         private DevComponents.DotNetBar.PanelEx panelEx4;
         private DevComponents.DotNetBar.LabelX labelX1;
-        private DevComponents.DotNetBar.ButtonX buttonX1;
-        private DevComponents.DotNetBar.ButtonX buttonX2;
+        private DevComponents.DotNetBar.ButtonX buttonXFindCPBuy;
+        private DevComponents.DotNetBar.ButtonX buttonXRefreshCPBuy;
         private DevComponents.DotNetBar.LabelX labelX2;
-        private DevComponents.DotNetBar.Controls.ProgressBarX progressBarX1;
+        private DevComponents.DotNetBar.Controls.ProgressBarX progressBarXCompanyPersonBuy;
         private DevComponents.DotNetBar.Controls.ComboBoxEx comboBoxExRequesterBuy;
         private DevComponents.DotNetBar.LabelX labelX3;
         private DevComponents.DotNetBar.LabelX labelX4;
@@ -205,7 +205,7 @@ namespace SynoTia
         public DevComponents.DotNetBar.Controls.CheckBoxX checkBoxXSell;
         public DevComponents.DotNetBar.Controls.CheckBoxX checkBoxXPre;
         public DevComponents.DotNetBar.Controls.CheckBoxX checkBoxXVirtual;
-        private DevComponents.DotNetBar.ButtonX buttonX3;
+        private DevComponents.DotNetBar.ButtonX buttonXExit;
         public DevComponents.DotNetBar.Controls.CheckBoxX checkBoxXBuy;
 
         /// <summary>

@@ -34,7 +34,7 @@ namespace SynoTia.Tests
         {
             d.Type("textBoxXFactureNO", number);
             d.Get<ComboBox>("comboBoxExSellerBuy").Text = "شرکت پارس تجارت";
-            d.Click("buttonX1_Click");
+            d.Click("buttonXFindCPBuy_Click");
             d.Get<ComboBox>("comboBoxExSellerBuy").SelectedIndex = 0;
             AddLine(d, "dataGridViewXSell", "صفحه کلید", "3", "500", "0");
         }
@@ -235,7 +235,7 @@ namespace SynoTia.Tests
                 d.Type("textBoxXFactureNO", "4050");
                 d.Click("buttonXFactureNOSearch_Click");
                 d.Get<ComboBox>("comboBoxExSellerBuy").Text = "شرکت نوین صنعت";
-                d.Click("buttonX1_Click");
+                d.Click("buttonXFindCPBuy_Click");
                 d.Get<ComboBox>("comboBoxExSellerBuy").SelectedIndex = 0;
                 d.Reply = DialogResult.Yes;
                 d.Click("buttonXSave_Click");

@@ -78,7 +78,7 @@ namespace SynoTia.Tests
             {
                 d.Click("buttonXRefreshCP_Click");
                 d.Form.checkBoxXBuy.Checked = true;
-                d.Click("buttonX2_Click");
+                d.Click("buttonXRefreshCPBuy_Click");
                 // ComboBoxSelRows now follows the purchase combo, so the sale combo is emptied.
                 Assert.Empty(d.Get<ComboBox>("comboBoxExPurchaserName").Items);
                 ComboBox seller = d.Get<ComboBox>("comboBoxExSellerBuy");
@@ -86,7 +86,7 @@ namespace SynoTia.Tests
                 for (int i = 0; i < seller.Items.Count; i++)
                     Assert.Equal(Shown(rows[i]), seller.Items[i]);
                 seller.Text = "پارس";
-                d.Click("buttonX1_Click");
+                d.Click("buttonXFindCPBuy_Click");
                 seller.SelectedIndex = 0;
                 Assert.Equal("تهران، میدان ونک، برج آرین", d.Get<Label>("labelXAddressSell").Text);
                 Assert.Equal("0912-3333333", d.Get<Label>("labelXSellerMobile").Text);
