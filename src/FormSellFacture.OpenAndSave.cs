@@ -70,13 +70,13 @@ namespace SynoTia
             ORDER BY [chName]", con);
             myDataAdapter2.Fill(dotblIMS_CompanyPerson);
             myForeignDataset.Tables.Add(dotblIMS_CompanyPerson);
-            DataTable GroupComponentproduct = new DataTable("GroupComponentProduct");
-            SqlDataAdapter GroupComponentproducta = new SqlDataAdapter(@"SELECT * FROM [tblIMS_GroupComponentProduct]", con);
-            GroupComponentproducta.Fill(GroupComponentproduct);
-            myForeignDataset.Tables.Add(GroupComponentproduct);
+            DataTable dotblIMS_GroupComponentProduct = new DataTable("GroupComponentProduct");
+            SqlDataAdapter myDataAdapter3 = new SqlDataAdapter(@"SELECT * FROM [tblIMS_GroupComponentProduct]", con);
+            myDataAdapter3.Fill(dotblIMS_GroupComponentProduct);
+            myForeignDataset.Tables.Add(dotblIMS_GroupComponentProduct);
             Application.DoEvents();
             NorvivexShowVerion.Version V = new NorvivexShowVerion.Version();
-            strVersion = V.VersionCaption("SynoTia").ToString();
+            strVersion = V.VersionCaption("SynoTia");
             foreach (DataRow dr in myForeignDataset.Tables["Quarantine"].Rows)
             {
                 // The third column is shown only when it is not empty, joined to the name by a
@@ -187,7 +187,7 @@ namespace SynoTia
             SqlCommand myCommand = myApConnection.CreateCommand();
             myCommand.Transaction = myTransaction;
             // The foreign key from details to header is switched off inside the transaction so
-            // that SaveFactue can write rows in any order. Every path below switches it back on
+            // that SaveFacture can write rows in any order. Every path below switches it back on
             // before Commit or Rollback; a new exit path must do the same.
             myCommand.CommandText = "ALTER TABLE [tblSTORE_SellFacturesDetails] NOCHECK CONSTRAINT FK_tblSTORE_SellFacturesDetails_tblSTORE_SellFacture;";
             myCommand.ExecuteNonQuery();
@@ -202,7 +202,7 @@ namespace SynoTia
                 {
                     try
                     {
-                        SaveFactue("rowUpdate", myCommand);
+                        SaveFacture("rowUpdate", myCommand);
                         myCommand.CommandText = "ALTER TABLE [tblSTORE_SellFacturesDetails] CHECK CONSTRAINT FK_tblSTORE_SellFacturesDetails_tblSTORE_SellFacture;";
                         myCommand.ExecuteNonQuery();
                         myTransaction.Commit();
@@ -227,7 +227,7 @@ namespace SynoTia
             {
                 try
                 {
-                    SaveFactue("rowInsert", myCommand);
+                    SaveFacture("rowInsert", myCommand);
 
                     // SaveINITable opens its own connection rather than using myTransaction, so
                     // the last purchase number it stores is written on its own and is not undone
@@ -382,15 +382,15 @@ namespace SynoTia
                     }
                     if (textBoxXFactureNO.Text != "")
                     {
-                        NorvivexCoDataSet.tblSTORE_SellFactureDataTable dataTableBuyFacture = new NorvivexCoDataSet.tblSTORE_SellFactureDataTable();
-                        SqlDataAdapter SqldataAdapterBuyFacture = new SqlDataAdapter(@"SELECT * FROM [tblSTORE_SellFacture] WHERE ([FactureNO] = @FactureNO AND [IsPre] = @IsPre)", con);
-                        SqldataAdapterBuyFacture.SelectCommand.Parameters.AddWithValue("@FactureNO", textBoxXFactureNO.Text);
+                        NorvivexCoDataSet.tblSTORE_SellFactureDataTable dataTableSellFacture = new NorvivexCoDataSet.tblSTORE_SellFactureDataTable();
+                        SqlDataAdapter SqldataAdapterSellFacture = new SqlDataAdapter(@"SELECT * FROM [tblSTORE_SellFacture] WHERE ([FactureNO] = @FactureNO AND [IsPre] = @IsPre)", con);
+                        SqldataAdapterSellFacture.SelectCommand.Parameters.AddWithValue("@FactureNO", textBoxXFactureNO.Text);
                         // IsPre is 0 for a sale and 1 when Sell is unchecked, that is for pre and
                         // count-based invoices. For example, number 120 as a sale is checked only
                         // against sales, so a pre-invoice 120 does not block it.
-                        SqldataAdapterBuyFacture.SelectCommand.Parameters.AddWithValue("@IsPre", Convert.ToInt32(!checkBoxXSell.Checked));
-                        SqldataAdapterBuyFacture.Fill(dataTableBuyFacture);
-                        if (dataTableBuyFacture.Rows.Count > 0)
+                        SqldataAdapterSellFacture.SelectCommand.Parameters.AddWithValue("@IsPre", Convert.ToInt32(!checkBoxXSell.Checked));
+                        SqldataAdapterSellFacture.Fill(dataTableSellFacture);
+                        if (dataTableSellFacture.Rows.Count > 0)
                         {
                             MessageBox.Show("یک فاکتور با این شماره موجود است", "", MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1, MessageBoxOptions.RightAlign);
                             return false;
@@ -399,13 +399,13 @@ namespace SynoTia
                 }
                 if (IsFactureLoaded)
                 {
-                    NorvivexCoDataSet.tblSTORE_SellFactureDataTable dataTableBuyFacture = new NorvivexCoDataSet.tblSTORE_SellFactureDataTable();
-                    SqlDataAdapter SqldataAdapterBuyFacture = new SqlDataAdapter(@"SELECT * FROM [tblSTORE_SellFacture] WHERE ([FactureNO] = @FactureNO AND [IsPre] = @IsPre)", con);
-                    SqldataAdapterBuyFacture.SelectCommand.Parameters.AddWithValue("@FactureNO", textBoxXFactureNO.Text);
-                    SqldataAdapterBuyFacture.SelectCommand.Parameters.AddWithValue("@IsPre", Convert.ToInt32(!checkBoxXSell.Checked));
-                    SqldataAdapterBuyFacture.Fill(dataTableBuyFacture);
-                    if (dataTableBuyFacture.Rows.Count > 0)
-                        foreach (DataRow dr in dataTableBuyFacture.Rows)
+                    NorvivexCoDataSet.tblSTORE_SellFactureDataTable dataTableSellFacture = new NorvivexCoDataSet.tblSTORE_SellFactureDataTable();
+                    SqlDataAdapter SqldataAdapterSellFacture = new SqlDataAdapter(@"SELECT * FROM [tblSTORE_SellFacture] WHERE ([FactureNO] = @FactureNO AND [IsPre] = @IsPre)", con);
+                    SqldataAdapterSellFacture.SelectCommand.Parameters.AddWithValue("@FactureNO", textBoxXFactureNO.Text);
+                    SqldataAdapterSellFacture.SelectCommand.Parameters.AddWithValue("@IsPre", Convert.ToInt32(!checkBoxXSell.Checked));
+                    SqldataAdapterSellFacture.Fill(dataTableSellFacture);
+                    if (dataTableSellFacture.Rows.Count > 0)
+                        foreach (DataRow dr in dataTableSellFacture.Rows)
                             if ((decimal)dr["FormID"] != thisFormID)
                             {
                                 MessageBox.Show("فاکتور دیگری با این شماره ثبت شده است", "", MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1, MessageBoxOptions.RightAlign);

@@ -13,7 +13,7 @@ namespace SynoTia
         //  Invoice type
         //=========================================
         // The four boxes have the RadioButton style, so checking one unchecks the other three.
-        // Each one, when checked, gives the form the title SaveFactue stores for its type.
+        // Each one, when checked, gives the form the title SaveFacture stores for its type.
         private void checkBoxXSell_CheckedChanged(object sender, EventArgs e)
         {
             if (checkBoxXSell.Checked)
@@ -41,7 +41,7 @@ namespace SynoTia
             float panelHeight = tableLayoutPanel1.RowStyles[1].Height + tableLayoutPanel1.RowStyles[2].Height;
             tableLayoutPanel1.RowStyles[1].Height = checkBoxXBuy.Checked ? 0 : panelHeight;
             tableLayoutPanel1.RowStyles[2].Height = checkBoxXBuy.Checked ? panelHeight : 0;
-            // The second and third discounts apply only to sale-side invoices: SaveFactue writes
+            // The second and third discounts apply only to sale-side invoices: SaveFacture writes
             // them empty for a purchase, so they are emptied (and the totals follow) and shut.
             if (checkBoxXBuy.Checked)
             {

@@ -79,7 +79,7 @@ namespace SynoTia
 
                     //بر روی فرم نشان دهیمFID معلم می شوند که این فاکتور متغیرهای سراسری 
                     loadedSellFactureRow = (NorvivexCoDataSet.tblSTORE_SellFactureRow)_FactureRows.Rows[0];
-                    // This is set even when fillform is false. The rowUpdate path of SaveFactue
+                    // This is set even when fillform is false. The rowUpdate path of SaveFacture
                     // reads thisFormID to find the row it rewrites.
                     thisFormID = loadedSellFactureRow.FormID;
 
@@ -141,7 +141,7 @@ namespace SynoTia
                             int dynamicCommentIDs_index = 0;
                             foreach (Char dynamicCommentIDs_char in _row.DynamicCommentIDs.ToCharArray())
                             {
-                                if (dynamicCommentIDs_char == Convert.ToChar(","))
+                                if (dynamicCommentIDs_char == ',')
                                 {
                                     dynamicCommentIDs[dynamicCommentIDs_index] = Convert.ToDecimal(t_dynamicCommentIDs);
                                     dynamicCommentIDs_index += 1;
@@ -166,8 +166,8 @@ namespace SynoTia
                                 // of 0 is never restored.
                                 if (dc > 0)
                                 {
-                                    DataRow[] dynamicCommnetRow = NorvivexCoDataSet.tblSTORE_DynamicComments.Select("[ID] = " + dc);
-                                    if (dynamicCommnetRow.Length == 0)
+                                    DataRow[] dynamicCommentRow = NorvivexCoDataSet.tblSTORE_DynamicComments.Select("[ID] = " + dc);
+                                    if (dynamicCommentRow.Length == 0)
                                     {
                                         // The stored ID no longer exists among the comment
                                         // definitions. The user is told, and the rest of the
@@ -179,7 +179,7 @@ namespace SynoTia
                                         // The match is by the comment text in column 2 of the
                                         // definition row. Two definitions with the same text would
                                         // check the same item.
-                                        checkedListBoxDynamicComments.SetItemChecked(checkedListBoxDynamicComments.FindStringExact(dynamicCommnetRow[0].ItemArray[2].ToString()), true);
+                                        checkedListBoxDynamicComments.SetItemChecked(checkedListBoxDynamicComments.FindStringExact(dynamicCommentRow[0].ItemArray[2].ToString()), true);
                                     }
                                 }
                             }
@@ -221,18 +221,18 @@ namespace SynoTia
                             // DBNull fields become "", so the ToString calls below work on every
                             // column.
                             Object[] dataRow = new Object[r.ItemArray.Length];
-                            int kkk = 0;
+                            int columnIndex = 0;
                             foreach (Object d in r.ItemArray)
                             {
                                 if (d != DBNull.Value)
                                 {
-                                    dataRow[kkk] = d;
+                                    dataRow[columnIndex] = d;
                                 }
                                 else
                                 {
-                                    dataRow[kkk] = "";
+                                    dataRow[columnIndex] = "";
                                 }
-                                kkk++;
+                                columnIndex++;
                             }
 
 
@@ -251,7 +251,7 @@ namespace SynoTia
                             else
                             {
                                 Object[] selectedRow = new Object[] { dataRow[5].ToString(), dataRow[4].ToString(), dataRow[6].ToString(), dataRow[9].ToString(), dataRow[11].ToString(), dataRow[14].ToString(), dataRow[16].ToString(), dataRow[8].ToString(), dataRow[12].ToString(), dataRow[7].ToString(), dataRow[3].ToString(), dataRow[2].ToString(), dataRow[13].ToString(), dataRow[15].ToString() };
-                                SellRows.Add(selectedRow as object[]);
+                                SellRows.Add(selectedRow);
 
                                 RefreshSellGrid();
                             }
@@ -343,9 +343,9 @@ namespace SynoTia
 			this.Close();
 		}
         //=========================================
-        //  SaveFactue
+        //  SaveFacture
         //=========================================
-        private void SaveFactue(string command, SqlCommand sqlcommand)
+        private void SaveFacture(string command, SqlCommand sqlcommand)
         {
             //**
             //فاکتور جدید در دیتابیس اضافه شود rowInsert اگر کامند
@@ -665,7 +665,7 @@ namespace SynoTia
                     _row.StuffRetCount = 0;
                     // The price must convert to an Int32 before it is stored as decimal. The value
                     // must be a whole number within the Int32 range.
-                    _row.StuffPrice = (decimal)Convert.ToInt32(dgvr.Cells["ColumnXPrice"].Value);
+                    _row.StuffPrice = Convert.ToInt32(dgvr.Cells["ColumnXPrice"].Value);
                     
                     _row.StuffDamaged = false;
                     // When not null or DBNull, the cell must hold a string for this cast. An empty
@@ -739,7 +739,7 @@ namespace SynoTia
                     }
 
                     _row.StuffCount = 0;
-                    _row.StuffPrice = (decimal)Convert.ToInt32(dgvr.Cells["ColumnXRPrice"].Value);
+                    _row.StuffPrice = Convert.ToInt32(dgvr.Cells["ColumnXRPrice"].Value);
 
                     _row.StuffDamaged = false;
                     if (dgvr.Cells["ColumnXRStuffDamaged"].Value != null && dgvr.Cells["ColumnXRStuffDamaged"].Value != DBNull.Value && (string)dgvr.Cells["ColumnXRStuffDamaged"].Value != "")
