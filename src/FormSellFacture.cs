@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using System.Data;
 using DevComponents.DotNetBar;
-using FarsiLibrary.Utils;
 using System.Windows.Forms;
 using NorvivexProductSelect.frm;
 using FormInput = NorvivexProductSelect.frm.FormInput;
