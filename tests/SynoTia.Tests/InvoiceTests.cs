@@ -8,7 +8,7 @@ using Xunit;
 
 namespace SynoTia.Tests
 {
-    // Issue 4: open, save (new and changed), search; GenerateSQL; the checks IsValuesValid makes.
+    // Open, save (new and changed), search; GenerateSQL; the checks IsValuesValid makes.
     public class InvoiceTests
     {
         const string Success = "ثبت با موفقیت انجام شد";

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace SynoTia.Tests
 {
-    // Issue 5: invoice type, finding and picking the parties, the invoice-number box.
+    // Invoice type, finding and picking the parties, the invoice-number box.
     public class PartiesTests
     {
         static string Shown(DataRow dr)

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace SynoTia.Tests
 {
-    // Issue 7: void (ابطال) and print a loaded invoice.
+    // Void (ابطال) and print a loaded invoice.
     public class VoidPrintTests
     {
         const string Ask = "آیا مایل به ابطال فاکتور هستید؟";
